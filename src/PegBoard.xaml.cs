@@ -424,6 +424,7 @@ namespace SLPegSolitaire
                 if (gameState != Outcome.Continue)
                 {
                     OnGameFinished(new GameStateEventArgs { Outcome = gameState });
+                    ShowOutcome(gameState);
                 }
                 }
 
