@@ -101,10 +101,11 @@ namespace Tests
         public void IllegalDropsAndPressesOnEmptyHolesChangeNothing()
         {
             var app = Plugin.Start();
-            var cells = Pegs(app).ToDictionary(o => o, o => (Grid.GetRow(o), Grid.GetColumn(o)));
+            Func<Dictionary<Orb, (int, int)>> pegCells = () => Pegs(app).ToDictionary(o => o, o => (Grid.GetRow(o), Grid.GetColumn(o)));
+            var cells = pegCells();
             Action assertUnchanged = () =>
             {
-                Assert.Equal(cells, Pegs(app).ToDictionary(o => o, o => (Grid.GetRow(o), Grid.GetColumn(o))));
+                Assert.Equal(cells, pegCells());
                 Assert.All(Pegs(app), o => Assert.Equal(0, ((TranslateTransform)o.RenderTransform).X));
             };
 
@@ -122,7 +123,7 @@ namespace Tests
 
             // Over an empty hole.
             Play(app, "13-33");
-            cells = Pegs(app).ToDictionary(o => o, o => (Grid.GetRow(o), Grid.GetColumn(o)));
+            cells = pegCells();
             Play(app, "03-23");
             assertUnchanged();
         }
