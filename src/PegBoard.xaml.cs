@@ -109,11 +109,11 @@ namespace SLPegSolitaire
             // Clearing the children also removes any peg elements from a previous game before the
             // holes are rebuilt.
             LayoutRoot.Children.Clear();
-            for (int y = 0; y < 7; y++)
+            for (int column = 0; column < 7; column++)
             {
-                for (int x = 0; x < 7; x++)
+                for (int row = 0; row < 7; row++)
                 {
-                    bool? cell = _cells[x, y];
+                    bool? cell = _cells[row, column];
                     if (cell != null)
                     {
                         var hole = new PegHole();
@@ -121,8 +121,8 @@ namespace SLPegSolitaire
                         hole.Height = this.Height * 0.07;
                         // Holes are added before the pegs in UpdatePegs, so pegs draw on top of
                         // their holes.
-                        Grid.SetRow(hole, x);
-                        Grid.SetColumn(hole, y);
+                        Grid.SetRow(hole, row);
+                        Grid.SetColumn(hole, column);
                         LayoutRoot.Children.Add(hole);
                     }
                 }
@@ -134,18 +134,18 @@ namespace SLPegSolitaire
         public void UpdatePegs()
         {
             _pegs.Clear();
-            for (int y = 0; y < 7; y++)
+            for (int column = 0; column < 7; column++)
             {
-                for (int x = 0; x < 7; x++)
+                for (int row = 0; row < 7; row++)
                 {
-                    if (_cells[x, y] == true)
+                    if (_cells[row, column] == true)
                     {
                         var orb = new Orb();
                         orb.Width = this.Width * 0.1;
                         orb.Height = this.Height * 0.1;
                         orb.Effect = new DropShadowEffect();
-                        Grid.SetRow(orb, x);
-                        Grid.SetColumn(orb, y);
+                        Grid.SetRow(orb, row);
+                        Grid.SetColumn(orb, column);
                         LayoutRoot.Children.Add(orb);
                         _pegs.Add(orb);
                     }
@@ -310,8 +310,8 @@ namespace SLPegSolitaire
                 int column = from.Column;
                 if (Math.Abs(to.Row - from.Row) == 2)
                 {
-                    int mult = Math.Sign(to.Row - from.Row);
-                    int row = from.Row + mult;
+                    int direction = Math.Sign(to.Row - from.Row);
+                    int row = from.Row + direction;
                     if (_cells[row, column] == false ||
                         _cells[row, column] == null)
                     {
@@ -329,8 +329,8 @@ namespace SLPegSolitaire
                 int row = from.Row;
                 if (Math.Abs(to.Column - from.Column) == 2)
                 {
-                    int mult = Math.Sign(to.Column - from.Column);
-                    int column = from.Column + mult;
+                    int direction = Math.Sign(to.Column - from.Column);
+                    int column = from.Column + direction;
                     if (_cells[row, column] == false ||
                         _cells[row, column] == null)
                     {
@@ -453,11 +453,11 @@ namespace SLPegSolitaire
                 var pt = e.GetPosition(null);
                 // Offsets are added step by step from the last mouse position rather than from the
                 // drag start. For this reason _lastDragPosition must be updated on every move.
-                var delta = pt.X - _lastDragPosition.X;
-                var deltay = pt.Y - _lastDragPosition.Y;
+                var deltaX = pt.X - _lastDragPosition.X;
+                var deltaY = pt.Y - _lastDragPosition.Y;
                 _lastDragPosition = pt;
-                _dragPeg.TranslateTransform.X += delta;
-                _dragPeg.TranslateTransform.Y += deltay;
+                _dragPeg.TranslateTransform.X += deltaX;
+                _dragPeg.TranslateTransform.Y += deltaY;
             }
         }
     }
