@@ -113,8 +113,7 @@ namespace SLPegSolitaire
             {
                 for (int row = 0; row < 7; row++)
                 {
-                    bool? cell = _cells[row, column];
-                    if (cell != null)
+                    if (_cells[row, column] != null)
                     {
                         var hole = new PegHole();
                         hole.Width = this.Width * 0.07;
@@ -238,10 +237,9 @@ namespace SLPegSolitaire
 
         private CellKey GetCellKeyFromHostPoint(Point pt)
         {
-            CellKey cell;
             // Inverts the control-to-root transform so the host point becomes a position relative
             // to this control. The column and row scans below depend on that.
-            var relativePt = (this as UIElement).TransformToVisual(null).Inverse.Transform(pt);
+            var relativePt = TransformToVisual(null).Inverse.Transform(pt);
             if (relativePt.X < 0 || relativePt.Y < 0)
             {
                 return CellKey.Empty;
@@ -275,9 +273,7 @@ namespace SLPegSolitaire
                 rowHeight += LayoutRoot.RowDefinitions[row].ActualHeight;
             }
 
-            cell = new CellKey() { Row = row, Column = column };
-
-            return cell;
+            return new CellKey() { Row = row, Column = column };
         }
 
         /// <summary>
@@ -304,7 +300,6 @@ namespace SLPegSolitaire
                 return CellKey.Empty;
             }
 
-            CellKey over;
             if (from.Column == to.Column)
             {
                 int column = from.Column;
@@ -318,9 +313,7 @@ namespace SLPegSolitaire
                         return CellKey.Empty;
                     }
 
-                    over = new CellKey { Row = row, Column = column };
-
-                    return over;
+                    return new CellKey { Row = row, Column = column };
                 }
             }
 
@@ -337,9 +330,7 @@ namespace SLPegSolitaire
                         return CellKey.Empty;
                     }
 
-                    over = new CellKey { Row = row, Column = column };
-
-                    return over;
+                    return new CellKey { Row = row, Column = column };
                 }
             }
 
